@@ -45,7 +45,8 @@ namespace brarezo
 
                 File configfile = new File();
 
-                string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+                // BaseDirectory ends with a separator on Windows, but not under mono-service.
+                string baseDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
                 QUAInstallFolder = System.IO.Directory.GetParent(System.IO.Directory.GetParent(baseDir).FullName).FullName;
                 string srcConfig = QUAInstallFolder + @"\_qua\qua\agent.json";
 
@@ -128,7 +129,8 @@ namespace brarezo
             {
                 File configfile = new File();
 
-                string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+                // BaseDirectory ends with a separator on Windows, but not under mono-service.
+                string baseDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
                 QUAInstallFolder = System.IO.Directory.GetParent(System.IO.Directory.GetParent(baseDir).FullName).FullName;
                 string srcConfig = QUAInstallFolder + @"\_qua\qua\agent.json";
 

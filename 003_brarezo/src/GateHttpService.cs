@@ -53,7 +53,7 @@ namespace brarezo
         /// <param name="url">接続URL</param>
         /// <param name="requestBody">リクエストボディ(JSON形式)</param>
         /// <returns>指定サーバ情報(JSON形式)</returns>        
-        public object version(string url, string requestBody)
+        public dynamic version(string url, string requestBody = null)
         {
             string responseBody = null;
 
@@ -129,7 +129,7 @@ namespace brarezo
         /// <param name="url">接続URL</param>
         /// <param name="requestBody">リクエストボディ(JSON形式)</param>
         /// <returns>モジュールのバイナリ</returns>        
-        public byte[] module(string url, string requestBody)
+        public byte[] module(string url, string requestBody = null)
         {
             string responseBody = null;
             //リクエストを行い、レスポンスが返って来る。
@@ -192,7 +192,7 @@ namespace brarezo
         /// <param name="url">接続URL</param>
         /// <param name="requestBody">リクエストボディ(JSON形式)</param>
         /// <returns>リリースノート情報(JSON形式)</returns>        
-        public object releasenote(string url, string requestBody)
+        public dynamic releasenote(string url, string requestBody = null)
         {
             string responseBody = null;
 

@@ -5,7 +5,6 @@ using System.ServiceProcess;
 using Codeplex.Data;
 using System.IO;
 using System.IO.Compression;
-using QuaInstaller;
 
 namespace brarezo
 {

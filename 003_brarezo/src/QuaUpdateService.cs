@@ -23,6 +23,12 @@ namespace brarezo
 
         protected override void OnStart(string[] args)
         {
+            // agent.jsonのlogLevelをログレベルにする
+            Logger.Level level;
+            if (Enum.TryParse(AgentConfigSetting.getInstance().logLeve, true, out level))
+            {
+                Logger.setLevel(level);
+            }
             logger.info(Label.WINDOWS_SERVICE_START);
             EventLog.WriteEntry(Label.SERVICE_NAME, Label.WINDOWS_SERVICE_START, EventLogEntryType.Information);
             CancellationToken ct = cts.Token;
