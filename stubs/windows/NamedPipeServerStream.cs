@@ -1,6 +1,9 @@
 // Stand-in for a named pipe server given a PipeSecurity, compiled into the service only when it is
 // built off Windows: Mono throws PlatformNotSupportedException for one, so this opens the same pipe
-// without it and hands every call on to it.
+// without it and hands every call on to it. Mono serves a pipe name from one listening socket that
+// is closed with its last server, which resets a client that connects between one request's server
+// and the next; one idle server a name is kept open so that such a client waits, as on Windows.
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading.Tasks;
@@ -9,10 +12,18 @@ namespace brarezo
 {
     class NamedPipeServerStream : Stream
     {
+        private static readonly Dictionary<string, System.IO.Pipes.NamedPipeServerStream> idle = new Dictionary<string, System.IO.Pipes.NamedPipeServerStream>();
         private readonly System.IO.Pipes.NamedPipeServerStream pipe;
 
         public NamedPipeServerStream(string pipeName, PipeDirection direction, int maxNumberOfServerInstances, PipeTransmissionMode transmissionMode, PipeOptions options, int inBufferSize, int outBufferSize, PipeSecurity pipeSecurity)
         {
+            lock (idle)
+            {
+                if (!idle.ContainsKey(pipeName))
+                {
+                    idle[pipeName] = new System.IO.Pipes.NamedPipeServerStream(pipeName, direction, maxNumberOfServerInstances, transmissionMode, options, inBufferSize, outBufferSize);
+                }
+            }
             pipe = new System.IO.Pipes.NamedPipeServerStream(pipeName, direction, maxNumberOfServerInstances, transmissionMode, options, inBufferSize, outBufferSize);
         }
 
