@@ -33,11 +33,19 @@ namespace brarezo.Tests
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Run("bash", Path.Combine(Root, "stubs/agent/lay.sh") + " " + Demo + " " + Port);
+            Lay();
             System.IO.File.WriteAllText(AgentJson, System.IO.File.ReadAllText(AgentJson).Replace("\"INFO\"", "\"TRACE\""));
             if (System.IO.File.Exists(Log)) System.IO.File.Delete(Log);
             StartGate();
             ServiceHost.Instance.Start();
+        }
+
+        /// <summary>
+        /// Lays the agent at version 1.0.0 and the gate folder (1.1.0) again.
+        /// </summary>
+        public void Lay()
+        {
+            Run("bash", Path.Combine(Root, "stubs/agent/lay.sh") + " " + Demo + " " + Port);
         }
 
         public void StartGate()
