@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Media;
 
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 
 using System.Windows.Forms;
 

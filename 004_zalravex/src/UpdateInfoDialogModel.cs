@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using zalravex.Json;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -47,7 +46,7 @@ namespace zalravex
         {
             try
             {
-                Json.Json json = new Json.Json();
+                Json json = new Json();
                 var hash = json.parse(param);
                 serverVersion = hash.serverVersion;
                 localVersion = hash.localVersion;
