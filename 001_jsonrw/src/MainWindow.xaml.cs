@@ -17,7 +17,16 @@ namespace jsonrw
             MainViewModel mvm = new MainViewModel();
             mvm.ViewAction = this.myfunc;
             this.DataContext = mvm;
+            radioitem_http_all.IsChecked = mvm.authUrlsSetting == AuthUrlsSetting.ALL;
+            radioitem_http_specify.IsChecked = mvm.authUrlsSetting == AuthUrlsSetting.SPECIFY;
             myfunc(mvm.StraUIElements);
+        }
+
+        private void BtnApply_Click(object sender, RoutedEventArgs e)
+        {
+            MainViewModel mvm = (MainViewModel)this.DataContext;
+            mvm.authUrlsSetting = radioitem_http_all.IsChecked == true ? AuthUrlsSetting.ALL : AuthUrlsSetting.SPECIFY;
+            MessageBox.Show(mvm.Apply(), mvm.PRODUCT_NAME);
         }
 
         private void BtnIDCopy_Click(object sender, RoutedEventArgs e)

@@ -15,6 +15,7 @@ mkdir -p "$install/_brarezo" "$install/_qua/qua/lib" "$install/_qua/java/bin" "$
 
 # The agent and its settings.
 cp "$root/003_brarezo/src/updater.json" "$install/_brarezo/updater.json"
+cp "$root/001_jsonrw/src/jsonrw.json" "$root/002_quasettingwiz/src/qua_setting_wiz.json" "$install/_qua/qua/"
 sed "s#http://127.0.0.1:8080/#http://127.0.0.1:$port/#; s#\"agentId\":\"\"#\"agentId\":\"demo-agent\"#; s#\"agentKey\":\"\"#\"agentKey\":\"demo-key\"#" \
   "$root/001_jsonrw/src/agent.json" > "$install/_qua/qua/agent.json"
 echo 1.0.0 > "$install/_qua/qua/lib/Util.jar"
