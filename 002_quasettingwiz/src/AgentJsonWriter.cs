@@ -8,8 +8,7 @@ using Newtonsoft.Json;
 namespace qua_setting_wiz
 {
     /// <summary>
-    /// Holds the page list and a target file path; the only instance method shown is private and
-    /// called nowhere in this class.
+    /// Writes the wizard's answers into agent.json, for the pages in the page list only.
     /// </summary>
     class AgentJsonWriter
     {
@@ -20,10 +19,10 @@ namespace qua_setting_wiz
         public string strAgentJsonPath { get; set; }
 
         /// <summary>
-        /// Returns false for a null or empty path, a missing file or an empty file; the parsed
-        /// result is not kept.
+        /// Returns false for a null or empty path, a missing file or an empty file; otherwise
+        /// writes the answers of the listed pages to strtgtpath, or back to srcpath.
         /// </summary>
-        private bool UpdateAgentJson(string srcpath, string strtgtpath=null)
+        public bool UpdateAgentJson(MyDataContext mydc, string srcpath, string strtgtpath=null)
         {
             if (srcpath == null || srcpath.Length==0)
             {
@@ -48,6 +47,29 @@ namespace qua_setting_wiz
 
             dynamic d = JsonConvert.DeserializeObject(str);
 
+            if (listPage.Contains("agentkey") && mydc.agentkey != null)
+            {
+                d["agentKey"] = mydc.agentkey;
+            }
+            foreach (dynamic lr in d["LocalRequest"])
+            {
+                // 種類はrequesterClassNameの末尾で判断する（JDBC、ファイル、それ以外はhttp）
+                string name = (string)lr["requesterClassName"];
+                if (name.EndsWith(".FileRequester"))
+                {
+                    if (listPage.Contains("localfile") && mydc.localfile_folderpath != null)
+                    {
+                        lr["rootFolder"] = mydc.localfile_folderpath;
+                    }
+                }
+                else if (!name.EndsWith(".CommonJDBCRequester") && listPage.Contains("localhttp") && mydc.localhttp_authpath != null)
+                {
+                    lr["authPath"] = mydc.localhttp_authpath;
+                }
+            }
+            dynamic_json = d;
+
+            File.WriteAllText(strtgtpath ?? srcpath, JsonConvert.SerializeObject(d, Formatting.Indented), new UTF8Encoding(false));
             return true;
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -18,6 +19,21 @@ namespace qua_setting_wiz
         public Page_Finish()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// 表示されるたびに、順番にあるページの回答をexeと同じフォルダのagent.jsonに書き込む。
+        /// </summary>
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            MyDataContext mydc = (MyDataContext)Application.Current.Properties["MyDataContext"];
+            List<string> pages = new List<string>();
+            for (int i = 0; mydc.po.GetIDStringByIndex(i) != null; i++)
+            {
+                pages.Add(mydc.po.GetIDStringByIndex(i));
+            }
+            AgentJsonWriter writer = new AgentJsonWriter(pages, System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\agent.json");
+            writer.UpdateAgentJson(mydc, writer.strAgentJsonPath);
         }
 
         /// <summary>

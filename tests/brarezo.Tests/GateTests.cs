@@ -112,7 +112,7 @@ namespace brarezo.Tests
         }
 
         [Fact]
-        public void HourlyCheckUpdatesAndRollsBackAFailedUpdateWhileRefusingAgentOperations()
+        public async Task HourlyCheckUpdatesAndRollsBackAFailedUpdateWhileRefusingAgentOperations()
         {
             try
             {
@@ -121,7 +121,7 @@ namespace brarezo.Tests
                 System.Threading.Thread.Sleep(1000);
                 Assert.True(AutoUpdateStatus.getInstance().status);
                 Assert.Equal(Label.AUTO_UPDATE_DOING, InstallFixture.Reply("{\"operation\":\"agent_start\"}").message);
-                tick.Wait();
+                await tick;
                 Assert.False(AutoUpdateStatus.getInstance().status);
                 Assert.StartsWith("download:failed:", InstallFixture.Poll("agent_update_status", "test"));
                 Assert.Equal("start:success:", InstallFixture.Poll("agent_rollback_status", "start"));
