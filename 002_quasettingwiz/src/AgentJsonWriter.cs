@@ -53,16 +53,20 @@ namespace qua_setting_wiz
             }
             foreach (dynamic lr in d["LocalRequest"])
             {
-                // 種類はrequesterClassNameの末尾で判断する（JDBC、ファイル、それ以外はhttp）
+                // 種類はアップデーターのmargeJsonと同じくrequesterClassNameで判断する（JDBC、ファイル、それ以外はhttp）
                 string name = (string)lr["requesterClassName"];
-                if (name.EndsWith(".FileRequester"))
+                if (name.LastIndexOf(".CommonJDBCRequester") != -1)
+                {
+                    continue;
+                }
+                if (name.LastIndexOf(".FileRequester") != -1)
                 {
                     if (listPage.Contains("localfile") && mydc.localfile_folderpath != null)
                     {
                         lr["rootFolder"] = mydc.localfile_folderpath;
                     }
                 }
-                else if (!name.EndsWith(".CommonJDBCRequester") && listPage.Contains("localhttp") && mydc.localhttp_authpath != null)
+                else if (listPage.Contains("localhttp") && mydc.localhttp_authpath != null)
                 {
                     lr["authPath"] = mydc.localhttp_authpath;
                 }
