@@ -46,6 +46,8 @@ namespace qua_setting_wiz
 
 			mydc.qua_setting_wiz_json_path = s_file;
 			mydc.po = po;
+			//	設定ファイルを解析できたときだけメイン画面を開く
+			StartupUri = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
 
 		}
     }
