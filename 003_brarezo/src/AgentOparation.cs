@@ -136,17 +136,20 @@ namespace brarezo
         {
             try
             {
-                ServiceController sc = new ServiceController(Label.AGENT_SERVICE_NAME);
-                if (sc.Status == ServiceControllerStatus.Stopped)
+                using (ServiceController sc = new ServiceController(Label.AGENT_SERVICE_NAME))
                 {
-                    logger.info("start Agent");
-                    sc.Start();
-                    sc.WaitForStatus(ServiceControllerStatus.Running);
-                    return "エージェントを起動しました。";
-                }
-                else
-                {
-                    return "エージェントを起動できませんでした。";
+                    if (sc.Status == ServiceControllerStatus.Stopped)
+                    {
+                        logger.info("start Agent");
+                        sc.Start();
+                        // 起動に失敗して停止状態に戻ったサービスを待ち続けないよう、1分で打ち切る
+                        sc.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 1, 0));
+                        return "エージェントを起動しました。";
+                    }
+                    else
+                    {
+                        return "エージェントを起動できませんでした。";
+                    }
                 }
             }
             catch (Exception e)
@@ -159,18 +162,20 @@ namespace brarezo
         {
             try
             {
-                ServiceController sc = new ServiceController(Label.AGENT_SERVICE_NAME);
-                if (sc.Status == ServiceControllerStatus.Running)
+                using (ServiceController sc = new ServiceController(Label.AGENT_SERVICE_NAME))
                 {
-                    //Agentを停止
-                    logger.info("stop Agent");
-                    sc.Stop();
-                    sc.WaitForStatus(ServiceControllerStatus.Stopped);
-                    return "エージェントを停止しました";
-                }
-                else
-                {
-                    return "エージェントを停止できませんでした。";
+                    if (sc.Status == ServiceControllerStatus.Running)
+                    {
+                        //Agentを停止
+                        logger.info("stop Agent");
+                        sc.Stop();
+                        sc.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 1, 0));
+                        return "エージェントを停止しました";
+                    }
+                    else
+                    {
+                        return "エージェントを停止できませんでした。";
+                    }
                 }
             }
             catch (Exception e)
@@ -187,18 +192,20 @@ namespace brarezo
         {
             try
             {
-                ServiceController sc = new ServiceController(Label.AGENT_SERVICE_NAME);
-                if (sc.Status == ServiceControllerStatus.Running)
+                using (ServiceController sc = new ServiceController(Label.AGENT_SERVICE_NAME))
                 {
-                    return "Running";
-                }
-                else if (sc.Status == ServiceControllerStatus.Stopped)
-                {
-                    return "Stopped";
-                }
-                else
-                {
-                    return "unknown";
+                    if (sc.Status == ServiceControllerStatus.Running)
+                    {
+                        return "Running";
+                    }
+                    else if (sc.Status == ServiceControllerStatus.Stopped)
+                    {
+                        return "Stopped";
+                    }
+                    else
+                    {
+                        return "unknown";
+                    }
                 }
             }
             catch (Exception e)
@@ -212,6 +219,7 @@ namespace brarezo
         /// </summary>
         public string TestConnect()
         {
+            Process p = null;
             try
             {
                 Dictionary<int, string> codeList = new Dictionary<int, string>() {
@@ -232,7 +240,7 @@ namespace brarezo
                     {100 ,"その他"},
                 };
                 AgentConfigSetting setting = AgentConfigSetting.getInstance();
-                Process p = Process.Start(new ProcessStartInfo()
+                p = Process.Start(new ProcessStartInfo()
                 {
                     CreateNoWindow = true,
                     UseShellExecute = false,
@@ -262,6 +270,13 @@ namespace brarezo
             {
                 logger.error(e);
                 throw e;
+            }
+            finally
+            {
+                if (p != null)
+                {
+                    p.Close();
+                }
             }
         }
     }

@@ -91,6 +91,7 @@ namespace brarezo
                     if (((DynamicJson)parsedJson).GetDynamicMemberNames().Contains("oem_companyname"))
                     {
                         COMPANY_NAME = parsedJson.oem_companyname;
+                        COPYRIGHT = @"Copyright @ " + COMPANY_NAME + ". 2019 All Rights Reseved.";
                         logger.trace(@"oem_companyname：" + parsedJson.oem_companyname);
                     }
                     if (((DynamicJson)parsedJson).GetDynamicMemberNames().Contains("oem_servicename"))

@@ -70,7 +70,7 @@ namespace brarezo
                 UpdateDialogInfo ud = new UpdateDialogInfo();
                 Dictionary<string, string> updateStat = ud.getUpdateInfo();
                 // Updates only when update method "0" is configured and the server version is
-                // newer; a missing key throws and is swallowed below.
+                // newer; a missing key throws and is logged below.
                 if (updateTypeInfo["updatemethod"] == "0" && updateStat["isUpdate"] == "true")
                 {
                     AutoUpdateStatus aus = AutoUpdateStatus.getInstance();
@@ -89,10 +89,11 @@ namespace brarezo
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Exceptions are discarded without logging so a failed check never stops the
+                // Exceptions are logged and go no further, so a failed check never stops the
                 // timer.
+                logger.error(ex);
                 return;
             }
             finally

@@ -2,7 +2,8 @@
 // Windows (Mono throws NotImplementedException for ServiceController). Each service is a folder
 // under SERVICE_STATE_DIR (default: <temp>/services) holding its status, display name and
 // description, so every process sees the same services. An executable "start" or "stop" file in
-// that folder is run when the service is started or stopped.
+// that folder is run when the service is started or stopped; one that exits non-zero stands for a
+// service that fails during startup (it returns to Stopped) or refuses to stop (it stays Running).
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -42,14 +43,12 @@ namespace System.ServiceProcess
 
         public void Start()
         {
-            Run("start");
-            File.WriteAllText(Path.Combine(Folder, "status"), ServiceControllerStatus.Running.ToString());
+            File.WriteAllText(Path.Combine(Folder, "status"), (Run("start") ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped).ToString());
         }
 
         public void Stop()
         {
-            Run("stop");
-            File.WriteAllText(Path.Combine(Folder, "status"), ServiceControllerStatus.Stopped.ToString());
+            File.WriteAllText(Path.Combine(Folder, "status"), (Run("stop") ? ServiceControllerStatus.Stopped : ServiceControllerStatus.Running).ToString());
         }
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus)
@@ -90,13 +89,14 @@ namespace System.ServiceProcess
             Directory.Delete(Path.Combine(StateFolder, name), true);
         }
 
-        private void Run(string hook)
+        private bool Run(string hook)
         {
             string script = Path.Combine(Folder, hook);
-            if (!File.Exists(script)) return;
+            if (!File.Exists(script)) return true;
             using (Process p = Process.Start(new ProcessStartInfo("/bin/sh", "\"" + script + "\"") { UseShellExecute = false }))
             {
                 p.WaitForExit();
+                return p.ExitCode == 0;
             }
         }
     }

@@ -54,6 +54,23 @@ namespace brarezo.Tests
         }
 
         [Fact]
+        public void AgentStartFailsWhenTheAgentServiceFallsBackToStopped()
+        {
+            try
+            {
+                System.IO.File.AppendAllText(Path.Combine(InstallFixture.Demo, "services", "QUAService", "start"), "exit 1\n");
+                var start = System.Threading.Tasks.Task.Run(() => InstallFixture.Send("{\"operation\":\"agent_start\"}"));
+                Assert.True(start.Wait(TimeSpan.FromMinutes(2)));
+                Assert.StartsWith("{\"status\":\"failed\"", start.Result);
+                Assert.Equal("Stopped", InstallFixture.Reply("{\"operation\":\"agent_status\"}").data.status);
+            }
+            finally
+            {
+                install.Lay();
+            }
+        }
+
+        [Fact]
         public void VersionDialogListsTheModulesThatUtilJarReports()
         {
             dynamic data = InstallFixture.Reply("{\"operation\":\"version_dialog\"}").data;
