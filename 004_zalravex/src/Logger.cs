@@ -49,7 +49,7 @@ namespace zalravex
             }
             catch (Exception ex)
             {
-                System.Console.WriteLine(Label.SOLUTION_NAME, ex.Message, EventLogEntryType.Error);
+                System.Console.WriteLine("{0} {1} {2}", Label.SOLUTION_NAME, ex.Message, EventLogEntryType.Error);
             }
         }
 
@@ -110,7 +110,7 @@ namespace zalravex
             }
             catch (Exception e)
             {
-                System.Console.WriteLine(Label.SOLUTION_NAME, e.Message, EventLogEntryType.Error);
+                System.Console.WriteLine("{0} {1} {2}", Label.SOLUTION_NAME, e.Message, EventLogEntryType.Error);
             }
             return instance;
         }

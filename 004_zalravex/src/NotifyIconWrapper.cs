@@ -155,12 +155,17 @@ namespace zalravex
         {
             UpdateInfoDialog dialog = (UpdateInfoDialog)sender;
             // True comes from the Update button. The progress dialog is modal, so closedDialog
-            // below runs only after it, and any rollback dialog, has closed.
+            // below runs only after it, and any rollback dialog, has closed. A cancel clears the
+            // updating flag here.
             if (dialog.DialogResult.Value)
             {
                 Window nextdialog = new UpdateProgressDialog(dialog.Title);
                 nextdialog.Closed += updateProgressClose;
                 nextdialog.ShowDialog();
+            }
+            else
+            {
+                this.isUpdatingFlg = false;
             }
             closedDialog();
         }
@@ -228,7 +233,7 @@ namespace zalravex
                     try
                     {
                         // The RunAs verb requires UseShellExecute. Any launch failure, including a
-                        // declined elevation prompt, is ignored without a message.
+                        // declined elevation prompt, is shown as an error.
                         System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
                         {
                             FileName = supporterPath,
@@ -238,8 +243,9 @@ namespace zalravex
                             Verb = "RunAs"
                         });
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message, Label.SOLUTION_NAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
 
                 }
@@ -249,6 +255,7 @@ namespace zalravex
                 }
             }
 
+            this.isUpdatingFlg = false;
             closedDialog();
         }
 
@@ -263,14 +270,16 @@ namespace zalravex
             ServiceStatus status = new ServiceStatus(data);
             if (status.status == "success")
             {
-                var p = new System.Diagnostics.Process()
+                using (var p = new System.Diagnostics.Process()
                 {
                     StartInfo = { FileName = status.getDataParam("path")}
-                };
-                p.Start();
-                // Neither the handler nor the dialog flag finishes until the launched settings
-                // program exits.
-                p.WaitForExit();
+                })
+                {
+                    p.Start();
+                    // Neither the handler nor the dialog flag finishes until the launched settings
+                    // program exits; the wait runs on a pool thread so the tray stays responsive.
+                    await Task.Run(() => p.WaitForExit());
+                }
             }
             else
             {

@@ -145,6 +145,12 @@ namespace zalravex
         {
             // The return value tells the caller whether to keep polling: true for doing, skip and
             // success, and false for failed or any other status.
+            // The rollback task calls this off the UI thread; the icons and the label are set on
+            // the window's dispatcher.
+            if (!Dispatcher.CheckAccess())
+            {
+                return Dispatcher.Invoke(() => ChangeProgressIcon(pictureBox, label, status));
+            }
             switch (status)
             {
                 case "doing":
@@ -152,8 +158,7 @@ namespace zalravex
                     pictureBox.Image = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(uri).Stream);
                     return true;
                 case "skip":
-                    // This method is called from the background task, so the WPF label is changed
-                    // through the window's dispatcher.
+                    // The WPF label is changed through the window's dispatcher.
                     base.Dispatcher.Invoke(() => { 
                         label.Foreground = new SolidColorBrush(Colors.LightGray);
                     });

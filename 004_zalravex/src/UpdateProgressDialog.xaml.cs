@@ -182,6 +182,12 @@ namespace zalravex
         {
             try
             {
+                // The polling task calls this off the UI thread; the PictureBoxes are set on the
+                // window's dispatcher.
+                if (!Dispatcher.CheckAccess())
+                {
+                    return Dispatcher.Invoke(() => ChangeProgressIcon(pictureBox, status));
+                }
                 // "doing" and "success" return true so polling continues; "failed" returns false
                 // after showing the failure icon.
                 switch (status)
