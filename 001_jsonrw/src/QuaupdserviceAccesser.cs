@@ -3,6 +3,7 @@ using System.Text;
 using System.ServiceProcess;
 using System.IO;
 using System.IO.Pipes;
+using Newtonsoft.Json.Linq;
 
 namespace jsonrw
 {
@@ -52,22 +53,39 @@ namespace jsonrw
 
         public void agentStart()
         {
-            SendCommand("{\"operation\":\"agent_start\"}");
+            CheckResponse(SendCommand("{\"operation\":\"agent_start\"}"));
         }
 
         public void agentStop()
         {
-            SendCommand("{\"operation\":\"agent_stop\"}");
+            CheckResponse(SendCommand("{\"operation\":\"agent_stop\"}"));
         }
 
         public void updaterReloadConfig()
         {
-            SendCommand("{\"operation\":\"updater_config_update\"}");
+            CheckResponse(SendCommand("{\"operation\":\"updater_config_update\"}"));
         }
 
         /// <summary>
-        /// Every failure comes back as a string, so callers cannot tell a service reply from
-        /// "timeout" or an exception message.
+        /// Throws unless the service replied success: a failed reply with its message, "timeout"
+        /// or an exception message as it is.
+        /// </summary>
+        private static void CheckResponse(string response)
+        {
+            if (!response.StartsWith("{"))
+            {
+                throw new Exception(response);
+            }
+            JObject reply = JObject.Parse(response);
+            if ((string)reply["status"] != "success")
+            {
+                throw new Exception((string)reply["message"]);
+            }
+        }
+
+        /// <summary>
+        /// Every failure comes back as a string: "timeout" or an exception message, which
+        /// CheckResponse tells apart from a service reply.
         /// </summary>
         public static string SendCommand(string operation)
         {
