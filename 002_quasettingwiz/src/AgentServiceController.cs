@@ -37,31 +37,32 @@ namespace qua_setting_wiz
 
 			try
 			{
-				ServiceController service = new ServiceController(UPDATER_SERVICE_NAME);
-
-				// Any pending state such as StartPending or StopPending counts as busy, and the
-				// call gives up at once.
-				if (service.Status != ServiceControllerStatus.Running &&
-					service.Status != ServiceControllerStatus.Stopped)
+				using (ServiceController service = new ServiceController(UPDATER_SERVICE_NAME))
 				{
-					//サービスの状態が切り替え中の場合はFalseを返す
-					return false;
-				}
+					// Any pending state such as StartPending or StopPending counts as busy, and the
+					// call gives up at once.
+					if (service.Status != ServiceControllerStatus.Running &&
+						service.Status != ServiceControllerStatus.Stopped)
+					{
+						//サービスの状態が切り替え中の場合はFalseを返す
+						return false;
+					}
 
-				if (service.Status == ServiceControllerStatus.Running)
-				{
-					//起動済みの場合は何もしない
+					if (service.Status == ServiceControllerStatus.Running)
+					{
+						//起動済みの場合は何もしない
+						return true;
+					}
+					else
+					{
+						//サービスの起動
+						service.Start();
+						// Waits at most one minute; a timeout throws and is reported as false by the
+						// catch below.
+						service.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 1, 0));
+					}
 					return true;
 				}
-				else
-				{
-					//サービスの起動
-					service.Start();
-					// Waits at most one minute; a timeout throws and is reported as false by the
-					// catch below.
-					service.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 1, 0));
-				}
-				return true;
 
 			}
 			catch (Exception ex)
@@ -80,30 +81,31 @@ namespace qua_setting_wiz
 
 			try
 			{
-				ServiceController service = new ServiceController(UPDATER_SERVICE_NAME);
-
-				if (service.Status != ServiceControllerStatus.Running &&
-					 service.Status != ServiceControllerStatus.Stopped)
+				using (ServiceController service = new ServiceController(UPDATER_SERVICE_NAME))
 				{
-					//サービスの状態が切り替え中の場合はFalseを返す
-					return false;
-				}
+					if (service.Status != ServiceControllerStatus.Running &&
+						 service.Status != ServiceControllerStatus.Stopped)
+					{
+						//サービスの状態が切り替え中の場合はFalseを返す
+						return false;
+					}
 
-				if (service.Status == ServiceControllerStatus.Stopped)
-				{
-					//停止済みの場合は何もしない
+					if (service.Status == ServiceControllerStatus.Stopped)
+					{
+						//停止済みの場合は何もしない
+						return true;
+					}
+					else
+					{
+						//サービスの停止
+						service.Stop();
+
+						// Same one-minute limit as on start; a timeout ends up as false.
+						service.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 1, 0));
+
+					}
 					return true;
 				}
-				else
-				{
-					//サービスの停止
-					service.Stop();
-
-					// Same one-minute limit as on start; a timeout ends up as false.
-					service.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 1, 0));
-
-				}
-				return true;
 
 			}
 			catch (Exception ex)
