@@ -255,8 +255,7 @@ namespace zalravex
                 }
             }
 
-            this.isUpdatingFlg = false;
-            closedDialog();
+            dialogClosed(sender, e);
         }
 
         private async void agentSettingClick(object sender, EventArgs e)

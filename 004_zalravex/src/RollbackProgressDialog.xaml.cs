@@ -158,10 +158,7 @@ namespace zalravex
                     pictureBox.Image = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(uri).Stream);
                     return true;
                 case "skip":
-                    // The WPF label is changed through the window's dispatcher.
-                    base.Dispatcher.Invoke(() => { 
-                        label.Foreground = new SolidColorBrush(Colors.LightGray);
-                    });
+                    label.Foreground = new SolidColorBrush(Colors.LightGray);
                     uri = new Uri("Image/skip.png", UriKind.Relative);
                     pictureBox.Image = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(uri).Stream);
                     return true;
