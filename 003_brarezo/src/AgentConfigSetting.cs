@@ -333,25 +333,25 @@ namespace brarezo
                     // Object case: walk the keys of the defaults. Nested objects and arrays
                     // recurse when the user side has the key and are copied when it does not.
                     // Scalars are added only when absent.
-                    foreach (String movieKey in baseJson.GetDynamicMemberNames())
+                    foreach (String baseKey in baseJson.GetDynamicMemberNames())
                     {
-                        object msg = ((dynamic)baseJson)[movieKey];
-                        if (typeof(DynamicJson) == msg.GetType())
+                        object baseValue = ((dynamic)baseJson)[baseKey];
+                        if (typeof(DynamicJson) == baseValue.GetType())
                         {
-                            if (userJson.IsDefined(movieKey))
+                            if (userJson.IsDefined(baseKey))
                             {
-                                Console.WriteLine(movieKey);
-                                margeJson(((dynamic)userJson)[movieKey], ((dynamic)baseJson)[movieKey], movieKey);
+                                Console.WriteLine(baseKey);
+                                margeJson(((dynamic)userJson)[baseKey], ((dynamic)baseJson)[baseKey], baseKey);
                             }
                             else
                             {
-                                dJson = ((dynamic)baseJson)[movieKey];
+                                dJson = ((dynamic)baseJson)[baseKey];
                                 if (dJson.IsObject)
                                 {
-                                    ((dynamic)userJson)[movieKey] = new Object();
-                                    foreach (string jsonkey in ((DynamicJson)((dynamic)baseJson)[movieKey]).GetDynamicMemberNames())
+                                    ((dynamic)userJson)[baseKey] = new Object();
+                                    foreach (string jsonkey in ((DynamicJson)((dynamic)baseJson)[baseKey]).GetDynamicMemberNames())
                                     {
-                                        ((dynamic)userJson)[movieKey][jsonkey] = ((dynamic)baseJson)[movieKey][jsonkey];
+                                        ((dynamic)userJson)[baseKey][jsonkey] = ((dynamic)baseJson)[baseKey][jsonkey];
                                     }
                                 }
                                 else if (dJson.IsArray)
@@ -365,17 +365,17 @@ namespace brarezo
                                     List<object> buf = new List<object>();
                                     int i = 0;
                                     bool ck = false;
-                                    foreach (object value in ((dynamic)baseJson)[movieKey])
+                                    foreach (object value in ((dynamic)baseJson)[baseKey])
                                     {
                                         if (value.GetType() == typeof(DynamicJson))
                                         {
                                             if (i == 0)
-                                                ((dynamic)userJson)[movieKey] = new List<object>();
+                                                ((dynamic)userJson)[baseKey] = new List<object>();
 
-                                            ((dynamic)userJson)[movieKey][i] = new Object();
-                                            foreach (string jsonkey in ((DynamicJson)((dynamic)baseJson)[movieKey][i]).GetDynamicMemberNames())
+                                            ((dynamic)userJson)[baseKey][i] = new Object();
+                                            foreach (string jsonkey in ((DynamicJson)((dynamic)baseJson)[baseKey][i]).GetDynamicMemberNames())
                                             {
-                                                ((dynamic)userJson)[movieKey][i][jsonkey] = ((dynamic)baseJson)[movieKey][i][jsonkey];
+                                                ((dynamic)userJson)[baseKey][i][jsonkey] = ((dynamic)baseJson)[baseKey][i][jsonkey];
                                             }
                                         }
                                         else
@@ -387,21 +387,21 @@ namespace brarezo
                                     }
                                     if (ck)
                                     {
-                                        ((dynamic)userJson)[movieKey] = buf;
+                                        ((dynamic)userJson)[baseKey] = buf;
                                     }
                                 }
                             }
                         }
                         else {
 
-                            if (!userJson.IsDefined(movieKey))
+                            if (!userJson.IsDefined(baseKey))
                             {
-                                ((dynamic)userJson)[movieKey] = msg;
+                                ((dynamic)userJson)[baseKey] = baseValue;
 
                                 Console.WriteLine("no defined");
                             }
 
-                            Console.WriteLine(movieKey);
+                            Console.WriteLine(baseKey);
  
                         }
                     }

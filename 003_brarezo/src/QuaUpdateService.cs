@@ -31,10 +31,9 @@ namespace brarezo
             }
             logger.info(Label.WINDOWS_SERVICE_START);
             EventLog.WriteEntry(Label.SERVICE_NAME, Label.WINDOWS_SERVICE_START, EventLogEntryType.Information);
-            CancellationToken ct = cts.Token;
             // The token only stops the task from starting if already cancelled; it is not passed
             // into Connection, so OnStop does not interrupt a running connection.
-            Task st = Task.Run(() => ClientConnect.Connection(), ct);
+            Task.Run(() => ClientConnect.Connection(), cts.Token);
             timer = new System.Timers.Timer();
             // One hour in milliseconds; the first check happens an hour after start, not at start.
             timer.Interval = 60 * 60 * 1000;
@@ -73,10 +72,10 @@ namespace brarezo
                 // newer; a missing key throws and is logged below.
                 if (updateTypeInfo["updatemethod"] == "0" && updateStat["isUpdate"] == "true")
                 {
-                    AutoUpdateStatus aus = AutoUpdateStatus.getInstance();
+                    AutoUpdateStatus autoUpdateStatus = AutoUpdateStatus.getInstance();
                     // Flag stays true only while an update is in progress; the finally block
                     // always resets it, including on exception.
-                    aus.status = true;
+                    autoUpdateStatus.status = true;
                     AgentUpdateStatus aUs = AgentUpdateStatus.getInstance("");
                     AgentUpdate aUp = new AgentUpdate();
                     string status = aUp.update(aUs);
@@ -98,8 +97,8 @@ namespace brarezo
             }
             finally
             {
-                AutoUpdateStatus aus = AutoUpdateStatus.getInstance();
-                aus.status = false;
+                AutoUpdateStatus autoUpdateStatus = AutoUpdateStatus.getInstance();
+                autoUpdateStatus.status = false;
             }
         }
     }

@@ -18,18 +18,18 @@ namespace brarezo
                 AgentOparation ao = new AgentOparation();
                 string localVersion = ao.getAgentVersion();
                 // Parsed early so a malformed local version fails before any server request.
-                System.Version aop = new System.Version(localVersion);
+                System.Version localV = new System.Version(localVersion);
                 updateInfo.Add("localVersion", localVersion);
                 GateHttpService gs = new GateHttpService();
                 var getV = gs.version(@"/update/releaseModuleVersion", null);
                 var serV = new System.Version(getV.version);
                 updateInfo.Add("serverVersion", getV.version);
                 // The release note is requested for the local version, not the server version.
-                var getRN = gs.releasenote(@"/update/releaseNote/" + aop.ToString(), null);
+                var getRN = gs.releasenote(@"/update/releaseNote/" + localV.ToString(), null);
                 updateInfo.Add("releaseNote", getRN.releasenote);
                 // CompareTo returns -1 only when the local version is lower, so equal or newer
                 // local versions report "false".
-                updateInfo.Add("isUpdate", aop.CompareTo(serV) == -1 ? "true" : "false");
+                updateInfo.Add("isUpdate", localV.CompareTo(serV) == -1 ? "true" : "false");
                 return updateInfo;
             }
             catch (System.Exception e)
