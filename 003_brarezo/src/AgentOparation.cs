@@ -22,7 +22,6 @@ namespace brarezo
         {
             try
             {
-                Json json = new Json();
                 return setModuleInfo(AgentVersionAPI());
             }
             catch (Exception e)

@@ -107,8 +107,7 @@ namespace brarezo
                     if (!checksum.Check(jObject.checksum, jObject.data)) { throw new Exception(""); }
 
                     //リクエストから取得したBase64形式の文字列を、バイト配列にデコードしてモジュールに連結する。
-                    List<byte> segument = new List<byte>(base64.decode((string)jObject.data));
-                    moduleBody.AddRange(segument);
+                    moduleBody.AddRange(base64.decode((string)jObject.data));
                     serial++;
 
                     //未変換データが残っていれば次のSerialでリクエスト

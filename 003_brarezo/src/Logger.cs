@@ -110,8 +110,7 @@ namespace brarezo
         /// <param name="e">エラー情報を格納するException</param>
         public void error(Exception e)
         {
-            string def = e.Message;
-            this.write(e.GetType().FullName + " message=" + def + " stacktrace=" + e.StackTrace, Level.ERROR);
+            this.write(e.GetType().FullName + " message=" + e.Message + " stacktrace=" + e.StackTrace, Level.ERROR);
         }
 
         /// <summary>

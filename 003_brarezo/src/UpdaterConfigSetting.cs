@@ -35,9 +35,9 @@ namespace brarezo
         {
             try
             {
-                DynamicJson DataJson = new DynamicJson();
-                ((dynamic)DataJson).updatemethod = jsond.updatemethod;
-                ((dynamic)DataJson).updatenotification = jsond.updatenotification;
+                dynamic DataJson = new DynamicJson();
+                DataJson.updatemethod = jsond.updatemethod;
+                DataJson.updatenotification = jsond.updatenotification;
                 Json json = new Json();
                 string formatJson = json.FormatJson(DataJson.ToString());
                 File file = new File();

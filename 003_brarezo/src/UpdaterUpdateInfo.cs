@@ -89,10 +89,10 @@ namespace brarezo
             }
         }
 
-    /// <summary>
-    /// 更新用プログラムを起動する
-    /// </summary>
-    public void update()
+        /// <summary>
+        /// 更新用プログラムを起動する
+        /// </summary>
+        public void update()
         {
             try
             {
