@@ -32,7 +32,7 @@ namespace zalravex
             this.logger = Logger.getInstance();
 
             // 二重起動チェック
-            _mutex = new System.Threading.Mutex(false, @Label.CHECK_NAME);
+            _mutex = new System.Threading.Mutex(false, Label.CHECK_NAME);
             // A zero timeout tests ownership without blocking. False means another process holds
             // the named mutex.
             if (_mutex.WaitOne(0, false) == false)
@@ -41,7 +41,7 @@ namespace zalravex
                 // untouched.
                 logger.error(Label.DOUBLE_STARTUP_ERR);
                 System.Windows.Forms.MessageBox.Show(
-                    @Label.DOUBLE_STARTUP_ERR,
+                    Label.DOUBLE_STARTUP_ERR,
                     Label.SOLUTION_NAME,
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Error

@@ -94,9 +94,9 @@ namespace zalravex
 
                     // Branding is applied only when both usename and uselabel are present; either
                     // one alone changes nothing.
-                    if (Enumerable.Contains(((DynamicJson)(jsonObject)).GetDynamicMemberNames(), "usename"))
+                    if (((DynamicJson)jsonObject).GetDynamicMemberNames().Contains("usename"))
                     {
-                        if (Enumerable.Contains(((DynamicJson)(jsonObject)).GetDynamicMemberNames(), "uselabel"))
+                        if (((DynamicJson)jsonObject).GetDynamicMemberNames().Contains("uselabel"))
                         {
                             // CHECK_NAME and PIPE_NAME get the raw usename with no separator, so
                             // an edition named "X" uses "QUAUpdClientX" and "QUAUpdService…X";
@@ -124,18 +124,18 @@ namespace zalravex
                     }
 
                     // The company and service names are only logged; they change no label.
-                    if (Enumerable.Contains(((DynamicJson)(jsonObject)).GetDynamicMemberNames(), "oem_companyname"))
+                    if (((DynamicJson)jsonObject).GetDynamicMemberNames().Contains("oem_companyname"))
                     {
                         logger.trace("oem_companyname：" + jsonObject.oem_companyname);
                     }
 
-                    if (Enumerable.Contains(((DynamicJson)(jsonObject)).GetDynamicMemberNames(), "oem_servicename"))
+                    if (((DynamicJson)jsonObject).GetDynamicMemberNames().Contains("oem_servicename"))
                     {
                         logger.trace("oem_servicename：" + jsonObject.oem_servicename);
 
                     }
 
-                    if (Enumerable.Contains(((DynamicJson)(jsonObject)).GetDynamicMemberNames(), "oem_agentname"))
+                    if (((DynamicJson)jsonObject).GetDynamicMemberNames().Contains("oem_agentname"))
                     {
                         COPYRIGHT = "Copyright @ " + jsonObject.oem_agentname + ". 2019 All Rights Reseved.";
                         logger.trace("oem_agentname：" + jsonObject.oem_agentname);

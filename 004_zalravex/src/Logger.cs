@@ -131,8 +131,7 @@ namespace zalravex
         }
         public void error(Exception e)
         {
-            string msg = e.Message;
-            write(e.GetType().FullName + " message=" + msg + " stacktrace=" + e.StackTrace, Level.ERROR);
+            write(e.GetType().FullName + " message=" + e.Message + " stacktrace=" + e.StackTrace, Level.ERROR);
         }
 
         public void warn(string msg)

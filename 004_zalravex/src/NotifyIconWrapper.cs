@@ -218,7 +218,6 @@ namespace zalravex
             UpdaterUpdateDialog dialog = (UpdaterUpdateDialog)sender;
             if (dialog.DialogResult.Value)
             {
-                string basePath = AppDomain.CurrentDomain.BaseDirectory;
                 System.Diagnostics.Process thisProc = System.Diagnostics.Process.GetCurrentProcess();
                 int processId = thisProc.Id;
                 // The request carries this process's id as a quoted JSON string.

@@ -88,19 +88,19 @@ namespace zalravex
 
                     switch (obj.operation)
                     {
-                        case "stop":
+                        case STOP:
                             statusCheckFlg = ChangeProgressIcon(agentstop, stoplabel, obj.status);
                             break;
 
-                        case "remove":
+                        case REMOVE:
                             statusCheckFlg = ChangeProgressIcon(agentdelete, deletlabel, obj.status);
                             break;
 
-                        case "backup":
+                        case BACKUP:
                             statusCheckFlg = ChangeProgressIcon(agentbackup, backuplabel, obj.status);
                             break;
 
-                        case "start":
+                        case START:
                             statusCheckFlg = ChangeProgressIcon(agentstart, startlabel, obj.status);
                             // The rollback counts as finished only when the start step reports
                             // success or skip; earlier steps never end the loop with true.
@@ -153,20 +153,20 @@ namespace zalravex
             }
             switch (status)
             {
-                case "doing":
+                case DOING:
                     var uri = new Uri("Image/loading.gif", UriKind.Relative);
                     pictureBox.Image = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(uri).Stream);
                     return true;
-                case "skip":
+                case SKIP:
                     label.Foreground = new SolidColorBrush(Colors.LightGray);
                     uri = new Uri("Image/skip.png", UriKind.Relative);
                     pictureBox.Image = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(uri).Stream);
                     return true;
-                case "success":
+                case SUCCESS:
                     uri = new Uri("Image/success.png", UriKind.Relative);
                     pictureBox.Image = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(uri).Stream);
                     return true;
-                case "failed":
+                case FAILED:
                     uri = new Uri("Image/failed.png", UriKind.Relative);
                     pictureBox.Image = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(uri).Stream);
                     return false;

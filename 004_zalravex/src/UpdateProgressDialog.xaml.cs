@@ -90,8 +90,8 @@ namespace zalravex
                 {
                     var resultString = await ServiceConnect.Connection("{\"operation\":\"agent_update_status\"}");
 
-                    Json jsonString = new Json();
-                    dynamic resultJson = jsonString.parse(resultString);
+                    Json json = new Json();
+                    dynamic resultJson = json.parse(resultString);
 
                     // The latest service message is kept on every poll so the failure dialog can
                     // show whatever the service last reported.
