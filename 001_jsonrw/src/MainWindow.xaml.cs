@@ -15,11 +15,11 @@ namespace jsonrw
         {
             InitializeComponent();
             MainViewModel mvm = new MainViewModel();
-            mvm.ViewAction = this.myfunc;
+            mvm.ViewAction = this.SwitchPanels;
             this.DataContext = mvm;
             radioitem_http_all.IsChecked = mvm.authUrlsSetting == AuthUrlsSetting.ALL;
             radioitem_http_specify.IsChecked = mvm.authUrlsSetting == AuthUrlsSetting.SPECIFY;
-            myfunc(mvm.StraUIElements);
+            SwitchPanels(mvm.StraUIElements);
         }
 
         private void BtnApply_Click(object sender, RoutedEventArgs e)
@@ -57,10 +57,10 @@ namespace jsonrw
         }
 
         /// <summary>
-        /// Hides every optional control, then shows only the panels named in s, pushing later
-        /// controls down by the heights of the panels shown above them.
+        /// Hides every optional control, then shows only the panels named in uiElements, pushing
+        /// later controls down by the heights of the panels shown above them.
         /// </summary>
-        public void myfunc(List<string> s)
+        public void SwitchPanels(List<string> uiElements)
         {
             // Pixel heights that each visible panel adds; the file panel is placed above the http
             // panel.
@@ -82,19 +82,19 @@ namespace jsonrw
 
             MainViewModel mvm = this.DataContext as MainViewModel;
 
-            if (s.IndexOf("agentkey") >= 0)
+            if (uiElements.IndexOf("agentkey") >= 0)
             {
                 lbl_agentkey.Visibility = Visibility.Visible;
                 txt_agentkey.Visibility = Visibility.Visible;
                 btn_agentkey.Visibility = Visibility.Visible;
             }
-            if (s.IndexOf("file") >= 0)
+            if (uiElements.IndexOf("file") >= 0)
             {
                 // A negative FirstLR entry means there is no base setting, so the panel stays
                 // hidden and its height is not added.
                 if (mvm.FirstLR["file"] < 0)
                 {
-                    MessageBox.Show("ローカルリソース（ファイル）の設定画面の表示が設定されていますが、ベースとなる設定が記述されていないため、設定画面は表示されません。", ((MainViewModel)this.DataContext).PRODUCT_NAME);
+                    MessageBox.Show("ローカルリソース（ファイル）の設定画面の表示が設定されていますが、ベースとなる設定が記述されていないため、設定画面は表示されません。", mvm.PRODUCT_NAME);
                 }
                 else
                 {
@@ -106,11 +106,11 @@ namespace jsonrw
                     totalMoveUpperVolumn += moveUpperVolume["file"];
                 }
             }
-            if (s.IndexOf("http") >= 0)
+            if (uiElements.IndexOf("http") >= 0)
             {
                 if (mvm.FirstLR["http"] < 0)
                 {
-                    MessageBox.Show("ローカルリソース（http）の設定画面の表示が設定されていますが、ベースとなる設定が記述されていないため、設定画面は表示されません。", ((MainViewModel)this.DataContext).PRODUCT_NAME);
+                    MessageBox.Show("ローカルリソース（http）の設定画面の表示が設定されていますが、ベースとなる設定が記述されていないため、設定画面は表示されません。", mvm.PRODUCT_NAME);
                 }
                 else
                 {

@@ -7,22 +7,22 @@ using Newtonsoft.Json.Linq;
 
 namespace jsonrw
 {
-  class ServiceInfo
-        {
-            /// <summary>
-            /// The pipe and service names are static and shared by every instance, and the
-            /// constructor appends the option to them, so each new instance extends the names
-            /// again.
-            /// </summary>
-            public static string PIPE_NAME = "QUAUpdService147faf54-1933-4479-a383-f54312070be2";
-            public static string SERVICE_NAME = "QUAService";
+    class ServiceInfo
+    {
+        /// <summary>
+        /// The pipe and service names are static and shared by every instance, and the
+        /// constructor appends the option to them, so each new instance extends the names
+        /// again.
+        /// </summary>
+        public static string PIPE_NAME = "QUAUpdService147faf54-1933-4479-a383-f54312070be2";
+        public static string SERVICE_NAME = "QUAService";
 
-            public ServiceInfo(string option)
-            {
-                PIPE_NAME += option;
-                SERVICE_NAME += option;
-            }
+        public ServiceInfo(string option)
+        {
+            PIPE_NAME += option;
+            SERVICE_NAME += option;
         }
+    }
 
     class QuaupdserviceAccesser
     {
