@@ -65,7 +65,7 @@ namespace qua_setting_wiz
 				}
 
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				// Also catches a missing service or too few rights, so the caller only sees false.
 				return false;
@@ -108,7 +108,7 @@ namespace qua_setting_wiz
 				}
 
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				return false;
 

@@ -167,10 +167,10 @@ namespace qua_setting_wiz
 
                 // Each parse starts afresh; a duplicate id in "order" throws and ends in false.
                 idstring_to_order.Clear();
-                foreach ( dynamic ob in ((System.Collections.IEnumerable)(d.order)) )
+                foreach (dynamic ob in d.order)
                 {
                     Console.WriteLine(ob.ToString());
-                    idstring_to_order.Add(((string)(ob.Name)) ,((int)ob.Value.Value));
+                    idstring_to_order.Add((string)ob.Name, (int)ob.Value.Value);
                 }
 
                 // The old order and cache are both dropped and rebuilt, so an error in this loop
